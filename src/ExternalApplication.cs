@@ -146,8 +146,6 @@ namespace Agilent.SA.ExternalApp
         /// <param name="ai"></param>
         private void StartProcess(IApplicationInfo ai)
         {
-            // If an entry exists, the else branch acts on _assocaitedProcess, which can belong to
-            // another application than ai.
             if (!_processes.ContainsKey(ai))
             {
                 try
@@ -177,6 +175,7 @@ namespace Agilent.SA.ExternalApp
             }
             else
             {
+                _assocaitedProcess = _processes[ai];
                 if ((_assocaitedProcess != null) && (!_assocaitedProcess.HasExited))
                 {
                     IntPtr p = _assocaitedProcess.MainWindowHandle;

@@ -34,14 +34,12 @@ namespace Agilent.SA.ExternalApp
             {
                 string title = theApp.ApplicationInfo.Title;
                 StringBuilder sb = new StringBuilder();
-                // Title is followed by "application" with no space between them in the second
-                // title line.
                 sb.Append("- " + title + " ").Append("application is a Windows application. Operation with");
                 sb.Append(Environment.NewLine).Append("  a mouse and keyboard installed is recommended. ");
                 sb.Append(Environment.NewLine);
                 sb.Append(Environment.NewLine).Append("- When the " + title + " mode is selected, access to the ");
                 sb.Append(Environment.NewLine).Append("  hardkeys and softkeys will be limited. For hardkey / softkey");
-                sb.Append(Environment.NewLine).Append("  information, see the ").Append(title).Append("application help.");
+                sb.Append(Environment.NewLine).Append("  information, see the ").Append(title).Append(" application help.");
                 sb.Append(Environment.NewLine);
                 sb.Append(Environment.NewLine);
                 sb.Append(Environment.NewLine);

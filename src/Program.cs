@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using Agilent.SA.ExternalApp;
-using Agilent.SA.Localization;
 
 namespace Agilent.SA.ExternalApp
 {
