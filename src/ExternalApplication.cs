@@ -59,41 +59,44 @@ namespace Agilent.SA.ExternalApp
 
         protected override void DoStart()
         {
-            IApplicationContainer container = InstrumentServiceProvider.GetService<IApplicationContainer>();
-            if (container != null)
+            lock (_processes)
             {
-                IApplicationInfo cai = container.CurrentApplicationInfo;
-
-                // Reference comparison: the same mode selected again only restores the window, and
-                // base.DoStart is not called on this path.
-                if (_associatedExtApp == cai)
+                IApplicationContainer container = InstrumentServiceProvider.GetService<IApplicationContainer>();
+                if (container != null)
                 {
-                    if ((_assocaitedProcess != null) && (!_assocaitedProcess.HasExited))
-                    {
-                        IntPtr p = _assocaitedProcess.MainWindowHandle;
-                        // A show command of 3 is passed as a bare number, unlike the named SW_HIDE
-                        // used in DoStop.
-                        WinUser32.ShowWindowAsync(p, 3);
+                    IApplicationInfo cai = container.CurrentApplicationInfo;
 
-                        // check for shutdown during this time
-                        _processTracker.Start();
+                    // Reference comparison: the same mode selected again only restores the window, and
+                    // base.DoStart is not called on this path.
+                    if (_associatedExtApp == cai)
+                    {
+                        if ((_assocaitedProcess != null) && (!_assocaitedProcess.HasExited))
+                        {
+                            IntPtr p = _assocaitedProcess.MainWindowHandle;
+                            // A show command of 3 is passed as a bare number, unlike the named SW_HIDE
+                            // used in DoStop.
+                            WinUser32.ShowWindowAsync(p, 3);
+
+                            // check for shutdown during this time
+                            _processTracker.Start();
+                        }
+
+                        // no need to do anything else...
+                        return;
                     }
 
-                    // no need to do anything else...
+                    // changing apps - we need to save these
+                    _associatedExtApp = cai;
+                }
+
+                // if _associatedApp does not exist - then there is nothing to do
+                if ( _associatedExtApp == null)
+                {
                     return;
                 }
 
-                // changing apps - we need to save these
-                _associatedExtApp = cai;
+                StartProcess(_associatedExtApp);
             }
-
-            // if _associatedApp does not exist - then there is nothing to do
-            if ( _associatedExtApp == null)
-            {
-                return;
-            }
-
-            StartProcess(_associatedExtApp);
 
             // Give a bit of time for the process to init before we continue.
             Thread.Sleep(200);
@@ -187,28 +190,31 @@ namespace Agilent.SA.ExternalApp
 
         /// <summary>
         /// Raised on a thread-pool thread because EnableRaisingEvents is set and no
-        /// SynchronizingObject is assigned.
+        /// SynchronizingObject is assigned, so it locks _processes, as DoStart does.
         /// </summary>
         private void OnProcessExit(Object sender, EventArgs e)
         {
             Process p = sender as Process;
             if (p != null)
             {
-                Dictionary<IApplicationInfo, Process>.Enumerator epl = _processes.GetEnumerator();
-                while (epl.MoveNext())
+                lock (_processes)
                 {
-                    if (epl.Current.Value == p)
+                    Dictionary<IApplicationInfo, Process>.Enumerator epl = _processes.GetEnumerator();
+                    while (epl.MoveNext())
                     {
-                        // remove entry
-                        IApplicationInfo ai = epl.Current.Key;
-                        // Break right after Remove, so the enumerator is never advanced after the
-                        // dictionary changes.
-                        _processes.Remove(ai);
-                        if (ai == _associatedExtApp)
+                        if (epl.Current.Value == p)
                         {
-                            _associatedExtApp = null;
+                            // remove entry
+                            IApplicationInfo ai = epl.Current.Key;
+                            // Break right after Remove, so the enumerator is never advanced after the
+                            // dictionary changes.
+                            _processes.Remove(ai);
+                            if (ai == _associatedExtApp)
+                            {
+                                _associatedExtApp = null;
+                            }
+                            break;
                         }
-                        break;
                     }
                 }
 
