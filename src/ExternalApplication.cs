@@ -11,7 +11,7 @@ using Timer = System.Windows.Forms.Timer;
 namespace Agilent.SA.ExternalApp
 {
 	/// <summary>
-	/// Summary description for ExternalAppication.
+	/// Summary description for ExternalApplication.
 	/// </summary>
 	public class ExternalApplication : ApplicationBase    
 	{	
@@ -20,7 +20,7 @@ namespace Agilent.SA.ExternalApp
 		/// exits, so a later start must use the container's current application.
 		/// </summary>
 		private IApplicationInfo _associatedExtApp;
-        private Process _assocaitedProcess;
+        private Process _associatedProcess;
 		/// <summary>
 		/// One process per application info: StartProcess launches only when no entry exists, and
 		/// OnProcessExit removes the entry so the next start relaunches.
@@ -70,9 +70,9 @@ namespace Agilent.SA.ExternalApp
                     // base.DoStart is not called on this path.
                     if (_associatedExtApp == cai)
                     {
-                        if ((_assocaitedProcess != null) && (!_assocaitedProcess.HasExited))
+                        if ((_associatedProcess != null) && (!_associatedProcess.HasExited))
                         {
-                            IntPtr p = _assocaitedProcess.MainWindowHandle;
+                            IntPtr p = _associatedProcess.MainWindowHandle;
                             // A show command of 3 is passed as a bare number, unlike the named SW_HIDE
                             // used in DoStop.
                             WinUser32.ShowWindowAsync(p, 3);
@@ -89,7 +89,7 @@ namespace Agilent.SA.ExternalApp
                     _associatedExtApp = cai;
                 }
 
-                // if _associatedApp does not exist - then there is nothing to do
+                // if _associatedExtApp does not exist - then there is nothing to do
                 if ( _associatedExtApp == null)
                 {
                     return;
@@ -107,9 +107,9 @@ namespace Agilent.SA.ExternalApp
         protected override void DoStop()
         {
             // hide window
-            if ((_assocaitedProcess != null) && (!_assocaitedProcess.HasExited))
+            if ((_associatedProcess != null) && (!_associatedProcess.HasExited))
             {
-                IntPtr p = _assocaitedProcess.MainWindowHandle;
+                IntPtr p = _associatedProcess.MainWindowHandle;
                 // The window is only hidden, not closed, so the process keeps running while
                 // another mode is active.
                 WinUser32.ShowWindowAsync(p, WinUser32.SW_HIDE);
@@ -161,7 +161,7 @@ namespace Agilent.SA.ExternalApp
                     p.EnableRaisingEvents = true;
                     p.Start();
 
-                    _assocaitedProcess = p;
+                    _associatedProcess = p;
 
                     // Add follows a successful Start, so a failed launch leaves no entry and the
                     // next call tries again.
@@ -178,10 +178,10 @@ namespace Agilent.SA.ExternalApp
             }
             else
             {
-                _assocaitedProcess = _processes[ai];
-                if ((_assocaitedProcess != null) && (!_assocaitedProcess.HasExited))
+                _associatedProcess = _processes[ai];
+                if ((_associatedProcess != null) && (!_associatedProcess.HasExited))
                 {
-                    IntPtr p = _assocaitedProcess.MainWindowHandle;
+                    IntPtr p = _associatedProcess.MainWindowHandle;
                     WinUser32.SetForegroundWindow(p);
                     _processTracker.Start();
                 }

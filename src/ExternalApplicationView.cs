@@ -11,7 +11,7 @@ using Keys = System.Windows.Forms.Keys;
 namespace Agilent.SA.ExternalApp
 {
     /// <summary>
-    /// Summary description for ExternalAppView.
+    /// Summary description for ExternalApplicationView.
     /// </summary>
     public class ExternalApplicationView : Agilent.SA.Application.Controls.ApplicationView
     {
