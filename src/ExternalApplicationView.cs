@@ -95,7 +95,7 @@ namespace Agilent.SA.ExternalApp
             this._appNameLabel.Anchor = ((AnchorStyles)(((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left)));
             this._appNameLabel.AutoSize = true;
             this._appNameLabel.Font = new System.Drawing.Font("Arial", 18F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this._appNameLabel.Location = new System.Drawing.Point(030, 038);
+            this._appNameLabel.Location = new System.Drawing.Point(30, 38);
             this._appNameLabel.Name = "_appNameLabel";
             this._appNameLabel.Size = new System.Drawing.Size(204, 29);
             this._appNameLabel.TabIndex = 0;
